@@ -504,7 +504,7 @@ namespace EmAnalyze
                         Match m2 = Regex.Match(item[i - 1], @"^(1\.9|3\.5|7|14|21|28|50|144|430|1200|2400|5600|10G|24G|77G|135G|249G)(MHz|M)?$", RegexOptions.IgnoreCase);
                         if (m2.Success)
                         {
-                            qso.Band = m2.Value;
+                            qso.Band = m2.Groups[1].Value;
                             item.RemoveAt(i);
                             item.RemoveAt(i - 1);
                             return true;
