@@ -274,8 +274,8 @@ namespace EmAnalyze
                             }
                             if (!modnochk())
                             {
-                                moderrors++;
-                                qso.Error += "!mode or band";
+                                noerrors++;
+                                qso.Error += "!no ";
                             }
                             towlines++;
                             qso.No = qsono++;
@@ -346,6 +346,22 @@ namespace EmAnalyze
             }
             if (bError || bError1 || bError2 || bError3 || bError4)
             {
+                qso.Time = qsotime;
+                if (bError)
+                {
+                    callerrors++;
+                    qso.Error += "!call ";
+                }
+                if (bError1)
+                {
+                    noerrors++;
+                    qso.Error += "!no ";
+                }
+                if (bError2)
+                {
+                    moderrors++;
+                    qso.Error += "!mode or band";
+                }
                 qso.No = qsono++;
                 log.Add(qso);
             }
@@ -501,7 +517,7 @@ namespace EmAnalyze
                                 break;
                             }
                         }
-                        Match m2 = Regex.Match(item[i - 1], @"^(1\.9|3\.5|7|14|21|28|50|144|430|1200|2400|5600|10G|24G|77G|135G|249G)(MHz|M)?$", RegexOptions.IgnoreCase);
+                        Match m2 = Regex.Match(item[i - 1], @"^(1\.9|3\.5|7|14|21|28|50|144|430|1200|2400|5600|10G|24G|47G|77G|135G|249G)(MHz|M)?$", RegexOptions.IgnoreCase);
                         if (m2.Success)
                         {
                             qso.Band = m2.Groups[1].Value;
@@ -915,7 +931,7 @@ namespace EmAnalyze
                                 // points taken from the log sheet
                                 if (Properties.Settings.Default.ReportPointMulti)
                                 {
-                                    qso.Point = point;
+                                    qso.Point = qso.Zero ? 0 : point;
                                     return true;
                                 }
                                 else

@@ -20,8 +20,9 @@ namespace EmAnalyze
         public Mail(byte[] bs)
         {
             // バイナリーデータを適正エンコーディングで文字列化
-            var enc = MailBody.GetCode(bs);
-            // The character set is guessed from the whole raw message.
+            var enc = MailBody.GetCode(bs) ?? Encoding.Default;
+            // The character set is guessed from the whole raw message; with no guess the
+            // system's default is used.
             string mailstr = enc.GetString(bs);
             mailstr = Regex.Replace(mailstr, @"(\r\n|\r|\n)", "\r\n");  // 改行コードを\r\nに置換
             this.mail = Regex.Replace(mailstr, @"\r\n\.\.", "\r\n.");  // SMTPのDot-Staffingを戻す

@@ -89,13 +89,14 @@ namespace EmAnalyze
                 {
                     // "=" followed by CRLF is a soft line break; it is dropped so the wrapped
                     // lines join.
-                    if (bytes[index] == 0x3d && bytes[index + 1] == 0x0d && bytes[index + 2] == 0x0a)
+                    if (bytes[index] == 0x3d && index + 2 < bytes.Length && bytes[index + 1] == 0x0d && bytes[index + 2] == 0x0a)
                     {
                         index += 3;
                         continue;
                     }
-                    // A soft break ending in a lone CR or LF is dropped as well, two bytes in all.
-                    if (bytes[index] == 0x3d && (bytes[index + 1] == 0x0d || bytes[index + 1] == 0x0a))
+                    // A soft break ending in a lone CR or LF is dropped as well, two bytes in all,
+                    // and so is a '=' that ends the body.
+                    if (bytes[index] == 0x3d && (index + 1 == bytes.Length || bytes[index + 1] == 0x0d || bytes[index + 1] == 0x0a))
                     {
                         index += 2;
                         continue;
@@ -124,8 +125,8 @@ namespace EmAnalyze
                 }
                 var data = newlist.ToArray();
                 // The character set is guessed from the decoded bytes, not from the charset
-                // parameter in the header.
-                var enc = GetCode(data);
+                // parameter in the header; with no guess the system's default is used.
+                var enc = GetCode(data) ?? Encoding.Default;
                 mailbody = enc.GetString(data);
             }
 
@@ -136,7 +137,7 @@ namespace EmAnalyze
                 // FromBase64String skips whitespace, so CRLF line wrapping in the body is
                 // accepted. Invalid base64 throws FormatException.
                 Byte[] bytes = System.Convert.FromBase64String(mailbody);
-                var enc = GetCode(bytes);
+                var enc = GetCode(bytes) ?? Encoding.Default;
                 mailbody = enc.GetString(bytes);  // バイナリーデータを適正エンコーディングで文字列化
             }
             return mailbody;

@@ -63,12 +63,12 @@ namespace EmAnalyze
             while ((line = sr.ReadLine()) != null)
             {
                 // A line without a colon stores an empty value under an empty key.
-                Match m = Regex.Match(line, @"^([^:]+):\s*(.*)\s*", RegexOptions.IgnoreCase);
+                Match m = Regex.Match(line, @"^([^:]+):\s*(.*?)\s*$", RegexOptions.IgnoreCase);
                 if (m.Groups[1].Value == "SOAPBOX")
                 {
                     // The SOAPBOX value is split again at its own colon. "SOAPBOX: POWER: 10W"
                     // stores "10W" under "SOAPBOX" and "SOAPBOXPOWER".
-                    Match m1 = Regex.Match(m.Groups[2].Value, @"^([^:]+):\s*(.*)\s*", RegexOptions.IgnoreCase);
+                    Match m1 = Regex.Match(m.Groups[2].Value, @"^([^:]+):\s*(.*?)\s*$", RegexOptions.IgnoreCase);
                     tag[m.Groups[1].Value, m1.Groups[1].Value] = m1.Groups[2].Value;
                 }
                 else if (m.Groups[1].Value != "QSO")

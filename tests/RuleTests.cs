@@ -34,9 +34,12 @@ namespace EmAnalyze
         [Fact]
         public void BandWithUnitIsTheSameBand()
         {
-            Logsheet logsheet = Score("2026-06-20 21:01 7 CW JA1ABD 599 10H 599 13M\r\n2026-06-20 21:05 7MHz CW JA1ABD 599 10H 599 13M\r\n");
+            Logsheet logsheet = Score("2026-06-20 21:01 7 CW JA1ABD 599 10H 599 13M\r\n2026-06-20 21:05 7MHz CW JA1ABD 599 10H 599 13M\r\n"
+                + "2026-06-20 21:06 47G CW JA1ABD 599 10H 599 13M\r\n");
             Assert.Equal("7", logsheet.log[1].Band);
             Assert.Equal("dupe ", logsheet.log[1].Error);
+            Assert.Equal("47G", logsheet.log[2].Band);
+            Assert.Null(logsheet.log[2].Error);
         }
 
         [Fact]
@@ -62,14 +65,15 @@ namespace EmAnalyze
         [Fact]
         public void PointAndMultiplierColumns()
         {
-            string lines = "2026-06-20 21:01 7 CW JA1ABD 599 10H 599 13M 13 3\r\n2026-06-20 21:02 7 CW JA2ABD 599 10H 599 14M 14 0\r\n";
-            Assert.Equal(new[] { 1, 0 }, Points(lines));
+            string lines = "2026-06-20 21:01 7 CW JA1ABD 599 10H 599 13M 13 3\r\n2026-06-20 21:02 7 CW JA2ABD 599 10H 599 14M 14 0\r\n"
+                + "2026-06-20 21:03 7 CW JA1ABD 599 10H 599 13M 13 3\r\n";
+            Assert.Equal(new[] { 1, 0, 0 }, Points(lines));
             Properties.Settings.Default["PointZeroNotDetected"] = true;
-            Assert.Equal(new[] { 1, 1 }, Points(lines));
+            Assert.Equal(new[] { 1, 1, 0 }, Points(lines));
             Properties.Settings.Default["ReportPointMulti"] = true;
             Logsheet logsheet = Score(lines);
-            Assert.Equal(new[] { 3, 0 }, logsheet.log.Select(q => q.Point));
-            Assert.Equal(new[] { "13", null }, logsheet.log.Select(q => q.Multi));
+            Assert.Equal(new[] { 3, 0, 0 }, logsheet.log.Select(q => q.Point));
+            Assert.Equal(new[] { "13", null, null }, logsheet.log.Select(q => q.Multi));
         }
 
         [Fact]
@@ -85,7 +89,8 @@ namespace EmAnalyze
                 + "2026-13-45 21:10 7 CW JA1AAJ 599 10H 599 13M\r\n"
                 + "2026-06-20 21:08 7 CW JA1AAH 599 10H XX\r\n"
                 + "2026-06-20 21:09 9 CW JA1AAI 599 10H 599 13M\r\n"
-                + "2026-06-20 21:11 7 CW JA1AAK 599 10H 599 13M\r\n");
+                + "2026-06-20 21:11 7 CW JA1AAK 599 10H 599 13M\r\n"
+                + "2026-06-20 21:12 7 CW JA1AAL 599 10H XX\r\n");
             Assert.Equal(Enumerable.Range(1, 7).Select(i => "06-20 21:0" + i), logsheet.log.Take(7).Select(q => q.Time.ToString("MM-dd HH:mm")));
             Assert.Equal(1, logsheet.towlines);
             Assert.Equal("JA1AAG 13M", logsheet.log[6].Call + " " + logsheet.log[6].RecvMulti);
@@ -93,6 +98,8 @@ namespace EmAnalyze
             Assert.Equal("!no ", logsheet.log[8].Error);
             Assert.Contains("!mode or band", logsheet.log[9].Error);
             Assert.Equal("JA1AAK", logsheet.log[10].Call);
+            Assert.Equal("21:12 !no ", logsheet.log[11].Time.ToString("HH:mm ") + logsheet.log[11].Error);
+            Assert.Equal(3, logsheet.noerrors);
 
             ContactLog swl = Score("2026-06-20 21:01 7 CW JA1ABD JA1XYZ 599 13M\r\n", true).log[0];
             Assert.Equal(new[] { "JA1XYZ", "599", "13" }, new[] { swl.SendRst, swl.RecvRst, swl.Multi });
@@ -136,6 +143,10 @@ namespace EmAnalyze
                 Assert.Equal(codepage, MailBody.GetCode(Encoding.GetEncoding(codepage).GetBytes("コンテストのログです")).CodePage);
             }
             Assert.Equal("line\r\n.dot\r\n", new Mail(Encoding.ASCII.GetBytes("Subject: x\n\nline\n..dot\n")).Body.Text);
+            // 8-bit Latin text and binary attachments fit no Japanese charset.
+            Assert.Equal("line\r\n", new Mail(Encoding.GetEncoding(28591).GetBytes("From: Ren\u00e9\n\nline\n")).Body.Text);
+            Assert.Equal(2, new MailBody("\r\n\r\n" + Convert.ToBase64String(new byte[] { 0x41, 0xFF })).Decode("Content-Transfer-Encoding: base64").Length);
+            Assert.Equal("a=b", new MailBody("\r\n\r\na=3Db=").Decode("Content-Transfer-Encoding: quoted-printable"));
         }
 
         [Fact]
