@@ -131,7 +131,7 @@ namespace EmAnalyze
             str += String.Format(format, "TOTAL", stations, points, multis);
             str += "SCORE        : " + (points * multis) + "\r\n";
             str += "最終交信時刻 : " + logsheet.LastQsoTime + "\r\n";
-            str += String.Format("コールサインエラー {0}  ナンバーエラー {1}  モード・バンドエラー {2}  2行のQSO {3}\r\n\r\n", logsheet.callerrors, logsheet.noerrors, logsheet.moderrors, logsheet.towlines);
+            str += String.Format("コールサインエラー {0}  ナンバーエラー {1}  モード・バンドエラー {2}  2行のQSO {3}\r\n\r\n", logsheet.callerrors, logsheet.noerrors, logsheet.moderrors, logsheet.twolines);
             str += logsheet.Text;
             textBox2.Text = str;
         }

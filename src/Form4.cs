@@ -8,7 +8,7 @@ namespace EmAnalyze
     /// </summary>
     public partial class Form4 : Form
     {
-        bool about = false;
+        bool abort = false;
 
         public Form4(Form1 fm)
         {
@@ -19,9 +19,9 @@ namespace EmAnalyze
         //---------------------------------------------------------------------------
         //  中止ボタンが押されたかどうか
         //---------------------------------------------------------------------------
-        public bool About
+        public bool Abort
         {
-            get { return about; }
+            get { return abort; }
         }
 
         public void Maximum(int n)
@@ -40,7 +40,7 @@ namespace EmAnalyze
 
         private void button1_Click(object sender, EventArgs e)
         {
-            about = true;
+            abort = true;
         }
     }
 }

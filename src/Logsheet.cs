@@ -9,7 +9,7 @@ namespace EmAnalyze
 {
     class Logsheet
     {
-        private Form4 progresForm = null;
+        private Form4 progressForm = null;
         private String logsheet_line;
         private List<String> item = new List<String>();
         public List<ContactLog> log = new List<ContactLog>();
@@ -28,7 +28,7 @@ namespace EmAnalyze
         public int callerrors { get; set; }
         public int noerrors { get; set; }
         public int moderrors{ get; set; }
-        public int towlines { get; set; }
+        public int twolines { get; set; }
 
 
         public Logsheet(Summary summary, Form1 fm)
@@ -41,27 +41,27 @@ namespace EmAnalyze
             try
             {
                 String d = Regex.Unescape(Properties.Settings.Default.LogItemDemiliter);
-                demiliter = d.ToCharArray();
+                delimiter = d.ToCharArray();
             }
             catch
             {
             }
         }
-        private char[] demiliter;
+        private char[] delimiter;
         //Cabrillo Format
 
         public void cabrillo(String data)
         {
-            if (progresForm == null || progresForm.IsDisposed)
+            if (progressForm == null || progressForm.IsDisposed)
             {
-                progresForm = new Form4(fm);
-                progresForm.Show();
+                progressForm = new Form4(fm);
+                progressForm.Show();
             }
 
-            progresForm.Activate();
+            progressForm.Activate();
             Match m1 = Regex.Match(data, @"(START-OF-LOG:)(((?!<END-OF-LOG:).)*)(END-OF-LOG:)?", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             logsheet_line = m1.Groups[2].Value;
-            progresForm.Maximum(logsheet_line.Split(new string[] { "QSO:" }, StringSplitOptions.RemoveEmptyEntries).Count());
+            progressForm.Maximum(logsheet_line.Split(new string[] { "QSO:" }, StringSplitOptions.RemoveEmptyEntries).Count());
             int l = 0;
             String str;
             int qsono = 0;
@@ -69,8 +69,8 @@ namespace EmAnalyze
                 data = Microsoft.VisualBasic.Strings.StrConv(data, Microsoft.VisualBasic.VbStrConv.Narrow, 1041);
                 while ((str = reader.ReadLine()) != null)
                 {
-                    progresForm.Value(l);
-                    if (progresForm.About)
+                    progressForm.Value(l);
+                    if (progressForm.Abort)
                     {
                         break;
                     }
@@ -80,7 +80,7 @@ namespace EmAnalyze
                         qso = new ContactLog();
                         qso.No = qsono++;
                         str = Microsoft.VisualBasic.Strings.StrConv(str, Microsoft.VisualBasic.VbStrConv.Uppercase | Microsoft.VisualBasic.VbStrConv.Narrow, 1041);
-                        String[] s = str.Trim().Split(demiliter, StringSplitOptions.RemoveEmptyEntries);
+                        String[] s = str.Trim().Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
                         List<String> list = new List<string>(s);
                         item = list;
                         try
@@ -116,23 +116,23 @@ namespace EmAnalyze
                         }
                     }
                 }
-                progresForm.Update();
-                progresForm.Close();                    
+                progressForm.Update();
+                progressForm.Close();                    
             
-            progresForm = null;
+            progressForm = null;
         }
 
         // Special Log Format
 
         public void jarl(String data)
         {            
-            if (progresForm == null || progresForm.IsDisposed)
+            if (progressForm == null || progressForm.IsDisposed)
             {
-                progresForm = new Form4(fm);
-                progresForm.Show();
+                progressForm = new Form4(fm);
+                progressForm.Show();
             }
-            progresForm.Activate();
-            progresForm.Update();
+            progressForm.Activate();
+            progressForm.Update();
             if (data != null && data != "")
             {
                 if (!Regex.IsMatch(data, @"<LOGSHEET", RegexOptions.IgnoreCase))
@@ -155,7 +155,7 @@ namespace EmAnalyze
             }
             int l = 0;
 
-            progresForm.Maximum(logsheet_line.Split('\n').Count());
+            progressForm.Maximum(logsheet_line.Split('\n').Count());
 
             String str;
             string before = null;
@@ -171,13 +171,13 @@ namespace EmAnalyze
 
             while ((str = reader.ReadLine()) != null)
             {
-                progresForm.Value(l++);
-               if (progresForm.About)
+                progressForm.Value(l++);
+               if (progressForm.Abort)
                 {
                     break;
                 }
                 str = Microsoft.VisualBasic.Strings.StrConv(str, Microsoft.VisualBasic.VbStrConv.Uppercase | Microsoft.VisualBasic.VbStrConv.Narrow, 1041);
-                String[] s = str.Trim().TrimStart('>').Split(demiliter, StringSplitOptions.RemoveEmptyEntries);
+                String[] s = str.Trim().TrimStart('>').Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
                 List<String> list = new List<string>(s);
                 item = list;
                 if (item.Count > 0 && item[0].ToUpper() != "QSO:")
@@ -252,7 +252,7 @@ namespace EmAnalyze
                         bError2 = false;
                         bError3 = false;
                         bError4 = false;
-                        s = (before + " " + str).Trim().Split(demiliter, StringSplitOptions.RemoveEmptyEntries);
+                        s = (before + " " + str).Trim().Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
                         list = new List<string>(s);
                         item = list;
                         if (item.Count > 0 && datetimecheck())
@@ -277,7 +277,7 @@ namespace EmAnalyze
                                 noerrors++;
                                 qso.Error += "!no ";
                             }
-                            towlines++;
+                            twolines++;
                             qso.No = qsono++;
                             qso.Time = qsotime;
                             point_detect();
@@ -365,9 +365,9 @@ namespace EmAnalyze
                 qso.No = qsono++;
                 log.Add(qso);
             }
-            progresForm.Close();
+            progressForm.Close();
 
-            progresForm = null;
+            progressForm = null;
         }
 
         private Boolean datetimecheck()

@@ -92,7 +92,7 @@ namespace EmAnalyze
                 + "2026-06-20 21:11 7 CW JA1AAK 599 10H 599 13M\r\n"
                 + "2026-06-20 21:12 7 CW JA1AAL 599 10H XX\r\n");
             Assert.Equal(Enumerable.Range(1, 7).Select(i => "06-20 21:0" + i), logsheet.log.Take(7).Select(q => q.Time.ToString("MM-dd HH:mm")));
-            Assert.Equal(1, logsheet.towlines);
+            Assert.Equal(1, logsheet.twolines);
             Assert.Equal("JA1AAG 13M", logsheet.log[6].Call + " " + logsheet.log[6].RecvMulti);
             Assert.Equal("!date ", logsheet.log[7].Error);
             Assert.Equal("!no ", logsheet.log[8].Error);
