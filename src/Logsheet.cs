@@ -162,11 +162,10 @@ namespace EmAnalyze
             qso = new ContactLog();
             int qsono = 0;
             StringReader reader = new StringReader(logsheet_line);
-            bool bError=false;
-           bool bError1=false;
-                bool bError2=false;
-                bool bError3=false;
-                bool bError4=false;
+            bool callError=false;
+           bool numberError=false;
+                bool modeError=false;
+                bool pointError=false;
                 data = Microsoft.VisualBasic.Strings.StrConv(data, Microsoft.VisualBasic.VbStrConv.Narrow, 1041);
 
             while ((str = reader.ReadLine()) != null)
@@ -185,19 +184,19 @@ namespace EmAnalyze
                     qso.Time = qsotime;
                     if (datetimecheck())
                     {
-                        if (bError||bError1||bError2||bError3||bError4)
+                        if (callError||numberError||modeError||pointError)
                         {
-                            if (bError)
+                            if (callError)
                             { 
                                 callerrors++;
                                 qso.Error += "!call ";
                             }
-                            if (bError1)
+                            if (numberError)
                             {
                                 noerrors++;
                                 qso.Error += "!no ";
                             }
-                            if (bError2)
+                            if (modeError)
                             {
                                 moderrors++;
                                 qso.Error += "!mode or band";
@@ -207,34 +206,33 @@ namespace EmAnalyze
 
                             qso = new ContactLog();
                         }
-                        bError=false;
-                        bError1=false;
-                        bError2=false;
-                        bError3=false;
-                        bError4=false;
+                        callError=false;
+                        numberError=false;
+                        modeError=false;
+                        pointError=false;
                         if (!freqmodechk())
                         {
-                            bError2 = true;
+                            modeError = true;
 
                         }
                         if (!callchk())
                         {
-                            bError = true;
+                            callError = true;
                         }
                         if (!testnochk())
                         {
-                            bError1 = true;
+                            numberError = true;
                         }
                         if (!modnochk())
                         {
-                            bError1 = true;
+                            numberError = true;
                         }
 
                         if (!point_detect())
                         {
-                            bError4 = true;
+                            pointError = true;
                         }
-                        if(!bError && !bError1 && !bError2 && !bError4)
+                        if(!callError && !numberError && !modeError && !pointError)
                         {
                             qso.No = qsono++;
                             qso.Time = qsotime;
@@ -245,13 +243,12 @@ namespace EmAnalyze
                             qsotime = DateTime.MinValue;
                         }
                     }
-                    else if (bError || bError1 || bError2 || bError4)
+                    else if (callError || numberError || modeError || pointError)
                     {
-                        bError = false;
-                        bError1 = false;
-                        bError2 = false;
-                        bError3 = false;
-                        bError4 = false;
+                        callError = false;
+                        numberError = false;
+                        modeError = false;
+                        pointError = false;
                         s = (before + " " + str).Trim().Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
                         list = new List<string>(s);
                         item = list;
@@ -344,20 +341,20 @@ namespace EmAnalyze
                 }
                 before = str;
             }
-            if (bError || bError1 || bError2 || bError3 || bError4)
+            if (callError || numberError || modeError || pointError)
             {
                 qso.Time = qsotime;
-                if (bError)
+                if (callError)
                 {
                     callerrors++;
                     qso.Error += "!call ";
                 }
-                if (bError1)
+                if (numberError)
                 {
                     noerrors++;
                     qso.Error += "!no ";
                 }
-                if (bError2)
+                if (modeError)
                 {
                     moderrors++;
                     qso.Error += "!mode or band";
