@@ -40,8 +40,7 @@ namespace EmAnalyze
             this.MultiCode2 = Properties.Settings.Default.MultiCode2;
             try
             {
-                String d = Regex.Unescape(Properties.Settings.Default.LogItemDemiliter);
-                delimiter = d.ToCharArray();
+                delimiter = Regex.Unescape(Properties.Settings.Default.LogItemDemiliter).ToCharArray();
             }
             catch
             {
@@ -80,9 +79,7 @@ namespace EmAnalyze
                         qso = new ContactLog();
                         qso.No = qsono++;
                         str = Microsoft.VisualBasic.Strings.StrConv(str, Microsoft.VisualBasic.VbStrConv.Uppercase | Microsoft.VisualBasic.VbStrConv.Narrow, 1041);
-                        String[] s = str.Trim().Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
-                        List<String> list = new List<string>(s);
-                        item = list;
+                        item = new List<string>(str.Trim().Split(delimiter, StringSplitOptions.RemoveEmptyEntries));
                         try
                         {
                             qso.Time = DateTime.ParseExact(item[3] + " " + item[4], "yyyy-MM-dd HHmm", System.Globalization.DateTimeFormatInfo.InvariantInfo, System.Globalization.DateTimeStyles.None);
@@ -176,9 +173,7 @@ namespace EmAnalyze
                     break;
                 }
                 str = Microsoft.VisualBasic.Strings.StrConv(str, Microsoft.VisualBasic.VbStrConv.Uppercase | Microsoft.VisualBasic.VbStrConv.Narrow, 1041);
-                String[] s = str.Trim().TrimStart('>').Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
-                List<String> list = new List<string>(s);
-                item = list;
+                item = new List<string>(str.Trim().TrimStart('>').Split(delimiter, StringSplitOptions.RemoveEmptyEntries));
                 if (item.Count > 0 && item[0].ToUpper() != "QSO:")
                 {
                     qso.Time = qsotime;
@@ -249,9 +244,7 @@ namespace EmAnalyze
                         numberError = false;
                         modeError = false;
                         pointError = false;
-                        s = (before + " " + str).Trim().Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
-                        list = new List<string>(s);
-                        item = list;
+                        item = new List<string>((before + " " + str).Trim().Split(delimiter, StringSplitOptions.RemoveEmptyEntries));
                         if (item.Count > 0 && datetimecheck())
                         {
                             if (!freqmodechk())

@@ -46,8 +46,7 @@ namespace EmAnalyze
                     // Empty captures are skipped, so Multiparts holds only parts with content.
                     if (match.Groups["multipart"].Captures[i].Value != "")
                     {
-                        Multipart multipart = new Multipart(match.Groups["multipart"].Captures[i].Value);
-                        arr.Add(multipart);
+                        arr.Add(new Multipart(match.Groups["multipart"].Captures[i].Value));
                     }
                 }
                 multiparts = (Multipart[])arr.ToArray(typeof(Multipart));
@@ -107,8 +106,7 @@ namespace EmAnalyze
                         {
                             // The two hex digits after '=' become one byte, e.g. "=E3" gives 0xE3.
                             // Non-hex digits throw.
-                            Byte b = Convert.ToByte((Convert.ToInt32(System.Text.Encoding.ASCII.GetString(bytes.Skip(index + 1).Take(2).ToArray()), 16).ToString()));
-                            newlist.Add(b);
+                            newlist.Add(Convert.ToByte(Encoding.ASCII.GetString(bytes.Skip(index + 1).Take(2).ToArray()), 16));
                             index += 3;
                         }
                         catch
