@@ -14,7 +14,7 @@ namespace EmAnalyze
             // patterns match only "\r\n".
             mail = Regex.Replace(mail, @"(\r\n|\r|\n)", "\r\n");  // 改行コードを\r\nに置換
             // This must run after normalization, since the pattern looks only for "\r\n..".
-            this.mail = Regex.Replace(mail, @"\r\n\.\.", "\r\n.");  // SMTPのDot-Staffingを戻す
+            this.mail = Regex.Replace(mail, @"\r\n\.\.", "\r\n.");  // SMTPのDot-Stuffingを戻す
         }
 
         public Mail(byte[] bs)
@@ -25,7 +25,7 @@ namespace EmAnalyze
             // system's default is used.
             string mailstr = enc.GetString(bs);
             mailstr = Regex.Replace(mailstr, @"(\r\n|\r|\n)", "\r\n");  // 改行コードを\r\nに置換
-            this.mail = Regex.Replace(mailstr, @"\r\n\.\.", "\r\n.");  // SMTPのDot-Staffingを戻す
+            this.mail = Regex.Replace(mailstr, @"\r\n\.\.", "\r\n.");  // SMTPのDot-Stuffingを戻す
         }
 
         public MailHeader Header
